@@ -13,7 +13,7 @@ namespace NeocronSuite.Plugins.AccountManagement.Helper
         /// wins, and the explicit assignments below win over all of them. Account and Details must
         /// not be null.
         /// </summary>
-        public static UserRecordViewModel ConvertToUserRecord(AccountData accountData,
+        public static UserRecordViewModel ConvertToUserRecord(this AccountData accountData,
             UserRecordViewModel userRecordViewModel = null, MainViewModel mainViewModel = null)
         {
             var userRecord = userRecordViewModel ?? new UserRecordViewModel(mainViewModel);

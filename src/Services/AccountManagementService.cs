@@ -55,7 +55,7 @@ namespace NeocronSuite.Plugins.AccountManagement.Services
             return result.RequestSucceeded ? result.Accounts : new List<AccountData>();
         }
 
-        public BasicResult SetAccounts(SessionDetails currentSession, List<AccountData> accountlist)
+        public NeocronSuite.Core.AccountManagement.BasicResult SetAccounts(SessionDetails currentSession, List<AccountData> accountlist)
         {
             return AccountManagement.SetAccounts(currentSession.Token, accountlist);
         }

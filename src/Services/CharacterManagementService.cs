@@ -17,7 +17,7 @@ namespace NeocronSuite.Plugins.AccountManagement.Services
         /// Returns an empty list when the request fails. Returns null when an exception is thrown,
         /// so callers must tell the two apart.
         /// </summary>
-        public List<ExtendedCharacter> GetCharacters(SessionDetails currentSession, string searchTerm,SearchCharacterBy searchMode,string server)
+        public List<ExtendedCharacter> GetCharacters(SessionDetails currentSession, string searchTerm,SearchCharacterBy searchMode,string server = "master")
         {
             try
             {
@@ -34,7 +34,7 @@ namespace NeocronSuite.Plugins.AccountManagement.Services
         /// <summary>
         /// Exceptions are not caught here, unlike GetCharacters, so they reach the caller.
         /// </summary>
-        public List<Clan> GetClans(SessionDetails currentSession, string searchTerm, SearchClanBy searchMode, string server)
+        public List<Clan> GetClans(SessionDetails currentSession, string searchTerm, SearchClanBy searchMode, string server = "master")
         {
             var result = CharacterManagement.GetClansBy(currentSession.Token, searchMode, searchTerm, server);
             return result.RequestSucceeded ? result.Clans : new List<Clan>();

@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using NeocronSuite.Core.ViewModels;
-using NeocronSuite.Plugins.AccountManagement.Model;
 using NeocronSuite.Core.EventArgs;
 using NeocronSuite.Plugins.AccountManagement.ViewModel;
 using uneX.Hurricane.Xaml;

@@ -10,12 +10,11 @@ using NeocronSuite.Core.CharacterManagement;
 using NeocronSuite.Core.EventArgs;
 using NeocronSuite.Core.Messages;
 using NeocronSuite.Core.Services;
-using NeocronSuite.Core.Services.NeocronBackend;
 using NeocronSuite.Core.SupportManagement;
 using NeocronSuite.Core.ViewModels;
 using NeocronSuite.Plugins.AccountManagement.Helper;
 using NeocronSuite.Plugins.AccountManagement.Services;
-using NeocronSuite.Plugins.AccountManagement.Views;
+using NeocronSuite.Plugins.AccountManagement.View;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -32,6 +31,7 @@ using uneX.Hurricane.Extensions;
 using uneX.Hurricane.Xaml;
 using uneX.Hurricane.Xaml.Assets.Styles;
 using WF = System.Windows.Forms;
+using BasicResult = NeocronSuite.Core.SupportManagement.BasicResult;
 
 namespace NeocronSuite.Plugins.AccountManagement.ViewModel
 {
@@ -529,7 +529,7 @@ namespace NeocronSuite.Plugins.AccountManagement.ViewModel
                 Content = e.Parameter.CharSysInfo,
                 ContentType = ".csi",
                 Source = _mainViewModel.GetPlugin(),
-                Type = PluginEnums.PluginMessageType.HandleContentMessage,
+                Type = Contracts.PluginEnums.PluginMessageType.HandleContentMessage,
                 Tag = e.Parameter,
                 Context = this
             };
@@ -578,7 +578,7 @@ namespace NeocronSuite.Plugins.AccountManagement.ViewModel
                 if (string.Equals(ch.Name, contentMessage.Name, StringComparison.CurrentCultureIgnoreCase))
                 {
                     ch.CharSysInfo = contentMessage.Content;
-                    contentMessage.State = PluginEnums.PluginMessageTypeState.MessageAccepted;
+                    contentMessage.State = Contracts.PluginEnums.PluginMessageTypeState.MessageAccepted;
                 }
             }
         }

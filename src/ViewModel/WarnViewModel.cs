@@ -66,7 +66,7 @@ namespace NeocronSuite.Plugins.AccountManagement.ViewModel
             }
         }
         private bool _isOpen;
-        public UiCommand WarnCommand;
+        public UiCommand WarnCommand { get; set; }
 
         public WarnViewModel()
         {
