@@ -6,7 +6,7 @@ using Xunit;
 
 namespace NeocronSuite.Plugins.AccountManagement.Tests
 {
-    public class CharacterRecordTests
+    public class CharacterRecordTests : SeededBackend
     {
         [Fact]
         public void CharacterHelper_MapsOnlineAndLeavesClanAloneWhenAsked()
@@ -21,6 +21,20 @@ namespace NeocronSuite.Plugins.AccountManagement.Tests
             Assert.Null(record.Clan);
             Assert.Equal("Runner", record.Name);
             Assert.False(CharacterHelper.ConvertToCharacterRecord(new Character { Online = "0" }, false).IsOnline);
+        }
+
+        [Fact]
+        public void ClanRecord_LoadsTheClan_AndItsCommandLoadsTheMembers()
+        {
+            var clan = new ClanRecordViewModel(5);
+            Assert.Equal("Night Runners", clan.Name);
+            Assert.Equal("NR", clan.ShortName);
+
+            clan.LoadClanDetailsCommand.Execute(null);
+
+            WaitFor(() => clan.Member.Count == 1);
+            Assert.Equal("Bobby", clan.Member[0].Name);
+            Assert.True(clan.Member[0].IsOnline);
         }
     }
 }

@@ -256,7 +256,7 @@ namespace NeocronSuite.Core.ViewModels
             if (dispatcher == null || dispatcher.CheckAccess())
                 action();
             else
-                dispatcher.Invoke(action, priority);
+                dispatcher.Invoke(priority, action);
         }
 
         protected void PopupMessage(string message)
