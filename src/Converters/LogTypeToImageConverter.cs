@@ -8,8 +8,8 @@ namespace NeocronSuite.Plugins.AccountManagement.Converters
     public class LogTypeToImageConverter : IValueConverter
     {
         /// <summary>
-        /// Verbose uses the error image, while Error and Warning use the info image. Any other type
-        /// returns null, which shows no image. The cast throws for a null or non-enum value, and
+        /// Critical and Error use the error image, Info, Verbose and Warning the info image, and Warn
+        /// the warn image. Any other type returns null, which shows no image. The cast throws for a null or non-enum value, and
         /// nothing here catches it.
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
@@ -21,11 +21,11 @@ namespace NeocronSuite.Plugins.AccountManagement.Converters
                 case SystemLogEnums.Info:
                     return ImageSourceHelper.GetResourceImage(GetType().Assembly, "Assets/Images/info.png");
                 case SystemLogEnums.Verbose:
-                    return ImageSourceHelper.GetResourceImage(GetType().Assembly, "Assets/Images/error.png");
+                    return ImageSourceHelper.GetResourceImage(GetType().Assembly, "Assets/Images/info.png");
                 case SystemLogEnums.Warning:
                     return ImageSourceHelper.GetResourceImage(GetType().Assembly, "Assets/Images/info.png");
                 case SystemLogEnums.Error:
-                    return ImageSourceHelper.GetResourceImage(GetType().Assembly, "Assets/Images/info.png");
+                    return ImageSourceHelper.GetResourceImage(GetType().Assembly, "Assets/Images/error.png");
                 case SystemLogEnums.Warn:
                     return ImageSourceHelper.GetResourceImage(GetType().Assembly, "Assets/Images/warn.png");
             }

@@ -33,8 +33,7 @@ namespace NeocronSuite.Plugins.AccountManagement.Helper
             // An account counts as banned only while BannedDate is still in the future, compared
             // with local time.
             userRecord.IsBanned = (accountData.Details.BannedDate > System.DateTime.Now);
-            // CustomerId is taken from Account.Id, not from AdditionalData.
-            userRecord.CustomerId = accountData.Account.Id;
+            userRecord.CustomerId = accountData.AdditionalData.Id;
             userRecord.DetailId = accountData.Details.Id;
             userRecord.GmFlags = accountData.Account.GmFlags;
             return userRecord;

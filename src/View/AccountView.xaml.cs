@@ -23,7 +23,7 @@ namespace NeocronSuite.Plugins.AccountManagement.View
         {
             // Only hyperlinks inside a connection log row are acted on. Any other source or data
             // context is ignored.
-            if (!(e.Source is Hyperlink linkElement) || !(((FrameworkElement) sender).DataContext is ConnectionLogViewModel connection))
+            if (!(e.Source is Hyperlink linkElement) || !(linkElement.DataContext is ConnectionLogViewModel connection))
             {
                 return;
             }

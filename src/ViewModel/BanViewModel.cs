@@ -93,9 +93,7 @@ namespace NeocronSuite.Plugins.AccountManagement.ViewModel
             get { return _banDays; }
             set
             {
-                // The stored value is one more than the value assigned. Setting 3 stores 4, so a
-                // temporary ban ends 4 days from now.
-                _banDays = value + 1;
+                _banDays = value;
                 Notify("BanDays");
             }
         }

@@ -474,7 +474,7 @@ namespace NeocronSuite.Plugins.AccountManagement.ViewModel
 
         /// <summary>
         /// The upload only replaces CharSysInfo in memory. It reaches the server when the record is
-        /// saved, and Persist writes characters only if CharacterWasEdited is set.
+        /// saved, and Persist writes characters only if CharacterWasEdited is set, as it is here.
         /// </summary>
         private void UploadCharacterCommand_OnExecution(object sender, UiCommandEventArgs<ExtendedCharacter> e)
         {
@@ -493,6 +493,7 @@ namespace NeocronSuite.Plugins.AccountManagement.ViewModel
                     return;
                 var csi = File.ReadAllBytes(fileDialog.FileName);
                 e.Parameter.CharSysInfo = csi;
+                CharacterWasEdited = true;
             });
         }
 
@@ -553,8 +554,8 @@ namespace NeocronSuite.Plugins.AccountManagement.ViewModel
 
         private void AddComment_OnExecution(object sender, UiCommandEventArgs<object> e)
         {
-            // GetUserlogs is passed as the second argument as well as being called after the
-            // comment is added, and the comment box is emptied only after the add call returns.
+            // The user logs are reloaded once the comment is added, and the comment box is emptied
+            // only after the add call returns.
             DoBusyAction(() =>
             {
                 EnsureSession(x =>
@@ -563,7 +564,7 @@ namespace NeocronSuite.Plugins.AccountManagement.ViewModel
                     GetUserlogs();
                     CommentMessage = string.Empty;
                 });
-            }, GetUserlogs, "Adding Userlog to " + AccountName + " ...");
+            }, null, "Adding Userlog to " + AccountName + " ...");
         }
 
         /// <summary>
@@ -610,7 +611,8 @@ namespace NeocronSuite.Plugins.AccountManagement.ViewModel
 
         /// <summary>
         /// The account is always saved. Characters are written only if an edit was started through
-        /// EditCharacterCommand, and the flag is cleared only after that write.
+        /// EditCharacterCommand or a character was uploaded, and the flag is cleared only after that
+        /// write.
         /// </summary>
         private void Persist()
         {
@@ -684,9 +686,8 @@ namespace NeocronSuite.Plugins.AccountManagement.ViewModel
         }
 
         /// <summary>
-        /// Cheat logs come from two sources: the current server and the "master" server. They are
-        /// merged and then sorted newest first by Time. If the current-server call returns null,
-        /// the master logs are not fetched either.
+        /// SupportService merges the cheat logs of the current server with those of the "master"
+        /// server. They are then sorted newest first by Time. A null result leaves the list empty.
         /// </summary>
         private void GetCheatlogs()
         {
@@ -697,11 +698,6 @@ namespace NeocronSuite.Plugins.AccountManagement.ViewModel
                 if (cheats == null)
                     return;
                 var sortlogs = cheats.ToList();
-                var mastercheats = SupportService.GetCheatLogs(Session.CurrentSession, AccountName, "master");
-                if (mastercheats != null)
-                {
-                    sortlogs.AddRange(mastercheats);
-                }
 
                 var sortedcheats = sortlogs.OrderByDescending(log => log.Time).ToList();
                 ExecuteInUiThread(() =>
