@@ -9,8 +9,8 @@ namespace NeocronSuite.Plugins.AccountManagement.Converters
     {
         /// <summary>
         /// Critical and Error use the error image, Info, Verbose and Warning the info image, and Warn
-        /// the warn image. Any other type returns null, which shows no image. The cast throws for a null or non-enum value, and
-        /// nothing here catches it.
+        /// the warn image. Any other type returns null, which shows no image. The cast throws for a
+        /// null or non-enum value, and nothing here catches it.
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
