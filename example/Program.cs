@@ -9,6 +9,7 @@ using Neocron.Pegasus.Data.Enums;
 using NeocronSuite.Contracts;
 using NeocronSuite.Contracts.ViewModels;
 using NeocronSuite.Core;
+using NeocronSuite.Core.CharacterEditor;
 using NeocronSuite.Core.CharacterManagement;
 using NeocronSuite.Core.Services;
 using NeocronSuite.Core.SessionManagement;
@@ -29,6 +30,7 @@ namespace AccountManagement.Example
 
             var plugin = new AccountManagementPlugin { CommunicationManager = host };
             SuiteHost.RegisterPlugin(plugin);
+            SuiteHost.RegisterPlugin(new CharacterEditorPlugin());
             SessionManager.Current.Login("gm", "gm");
             plugin.Start();
             SessionManager.Current.Verify();
@@ -46,6 +48,7 @@ namespace AccountManagement.Example
             store.AddClan("master", new Clan { Id = 1, Name = "Night Runners", ShortName = "NR", FactionId = 2 });
             store.AddCharacter("Mars", new ExtendedCharacter { Id = 1, AccountId = alice, Name = "Aly", Online = "1", Sector = "Plaza 1", CharSysInfo = new byte[16], LastConnectTime = DateTime.Now });
             store.AddCharacter("Pluto", new ExtendedCharacter { Id = 2, AccountId = bob, Name = "Bobby", Online = "0", Sector = "Outzone", CharSysInfo = new byte[16], ClanId = 1 });
+            store.AddCharacter("master", new ExtendedCharacter { Id = 3, AccountId = bob, Name = "Nightrunner", Online = "0", Sector = "Neocron", CharSysInfo = new byte[16], ClanId = 1 });
             store.AddCheater("Mars", new ExtendedCheater { Name = "Alice", Time = DateTime.Now.AddDays(-3) });
             store.AddUserLog(alice, UserLogEnums.Connection, "203.0.113.7:5000", DateTime.Now.AddDays(-1));
             store.AddUserLog(bob, UserLogEnums.Connection, "203.0.113.7:5000", DateTime.Now.AddHours(-5));

@@ -2,7 +2,9 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
+using Neocron.Pegasus.Data.Dto;
 using NeocronSuite.Plugins.AccountManagement.Helper;
+using NeocronSuite.Plugins.AccountManagement.ViewModel;
 
 namespace NeocronSuite.Plugins.AccountManagement.View
 {
@@ -75,6 +77,17 @@ namespace NeocronSuite.Plugins.AccountManagement.View
                 _lastDirection = direction;
             }
         }
+        /// <summary>
+        /// The selected character becomes the record's character record, with its clan.
+        /// </summary>
+        private void Characters_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (DataContext is UserRecordViewModel record && characters.SelectedItem is Character character)
+            {
+                record.SelectedCharacterRecord = CharacterHelper.ConvertToCharacterRecord(character);
+            }
+        }
+
         /// <summary>
         /// The sort is always applied to the userlogs list's default view. Any previous sort is
         /// cleared first, so only one key is active.
