@@ -36,6 +36,7 @@ namespace NeocronSuite.Plugins.AccountManagement.Tests
             var logs = new SupportService().GetCheatLogs(GameMaster, "Alice", "Pluto").ToList();
 
             Assert.Equal(new[] { LongAgo, LongAgo.AddDays(1) }, logs.Select(log => log.Time));
+            Assert.Single(new SupportService().GetCheatLogs(GameMaster, "Alice", "master"));
         }
 
         private ObservableCollection<ExtendedCharacter> Edited(string server)

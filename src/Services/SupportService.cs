@@ -46,8 +46,8 @@ namespace NeocronSuite.Plugins.AccountManagement.Services
 
         /// <summary>
         /// Merges the cheat logs for the name on the given server with those on "master". A null
-        /// Cheaters on either side counts as empty. If the given server is "master", its entries
-        /// appear twice. Any exception returns null instead of a partial list.
+        /// Cheaters on either side counts as empty. If the given server is "master", it is queried
+        /// once. Any exception returns null instead of a partial list.
         /// </summary>
         public IEnumerable<ExtendedCheater> GetCheatLogs(SessionDetails session, string accountName, string server)
         {
@@ -56,7 +56,8 @@ namespace NeocronSuite.Plugins.AccountManagement.Services
                 var res1 = SupportManagement.GetCheaterLogs(session.Token, SearchCheaterBy.Name, accountName, server).Cheaters??new List<ExtendedCheater>();
 
                 //also query the master server
-                res1.AddRange(SupportManagement.GetCheaterLogs(session.Token, SearchCheaterBy.Name, accountName, "master").Cheaters??new List<ExtendedCheater>());
+                if (!string.Equals(server, "master", StringComparison.OrdinalIgnoreCase))
+                    res1.AddRange(SupportManagement.GetCheaterLogs(session.Token, SearchCheaterBy.Name, accountName, "master").Cheaters??new List<ExtendedCheater>());
 
                 return res1;
             }

@@ -127,7 +127,8 @@ namespace NeocronSuite.Plugins.AccountManagement.ViewModel
 
 
             // Accounts are banned one at a time on the busy action. The first failure stores its
-            // message in ErrorMessage and stops the loop, so later accounts are not banned.
+            // message in ErrorMessage and returns, so later accounts are not banned and the
+            // dialog stays open.
             DoBusyAction(() =>
             {
                 foreach (var account in Accounts)
@@ -137,7 +138,7 @@ namespace NeocronSuite.Plugins.AccountManagement.ViewModel
                     if (!result.RequestSucceeded)
                     {
                         ErrorMessage = result.ExceptionMessage;
-                        break;
+                        return;
                     }
                 }
 

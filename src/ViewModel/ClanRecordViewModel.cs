@@ -133,8 +133,8 @@ namespace NeocronSuite.Plugins.AccountManagement.ViewModel
 		}
 
 		/// <summary>
-		/// Member is cleared through the UI thread and filled later from a pool thread, so a second
-		/// run before the first finishes can add duplicate members.
+		/// Member is cleared through the UI thread and filled later from a pool thread. The fill
+		/// clears it again, so a second run before the first finishes adds no duplicate members.
 		/// </summary>
 		private void GetCharacters()
 		{
@@ -148,6 +148,7 @@ namespace NeocronSuite.Plugins.AccountManagement.ViewModel
 
 				ExecuteInUiThread(() =>
 				{
+					this.Member.Clear();
 					foreach (var character in characters)
 					{
 						// The second argument passed to ConvertToCharacterRecord is false here,

@@ -51,28 +51,23 @@ namespace NeocronSuite.Plugins.AccountManagement.ViewModel {
 			// stays open.
 			if (!string.IsNullOrWhiteSpace(Reason)) {
 				DoBusyAction(() => {
-					// Accounts are lifted one after another; the first failure stops the loop, so
-					// later accounts stay untouched and earlier lifts are not undone.
+					// Accounts are lifted one after another; the first failure returns, so later
+					// accounts stay untouched, earlier lifts are not undone and the dialog stays open.
 					foreach (var record in Accounts) {
 						PopupMessage(string.Format("Applying lift to account '{0}'...", record.AccountName));
 						var result = record.Lift(Reason);
 						if (!result.RequestSucceeded) {
 							ErrorMessage = result.ExceptionMessage;
-							break;
+							return;
 						}
 					}
 					// Marshalled to the UI thread because the busy action runs off it. This step
-					// runs even after a failure, so LiftSucceeded becomes true whatever
-					// ErrorMessage holds.
+					// runs only when every lift succeeded.
 					ExecuteInUiThread(() => {
 						LiftSucceeded = true;
 						IsOpen = false;
 					}, DispatcherPriority.Background);
 				}, null, "Lifting...", false);
-				
-				// Runs as soon as the busy action is started, so the dialog can close before any
-				// account has been processed.
-				IsOpen = false;
 			}
 		}
 

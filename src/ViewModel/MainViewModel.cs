@@ -458,10 +458,9 @@ namespace NeocronSuite.Plugins.AccountManagement.ViewModel
 			{
 				SelectedRecords.Add(userRecordViewModel);
 			}
-			if (SelectedRecords.Count == 0)
+			if (SelectedRecords.Count == 0 && SelectedUserRecord != null)
 			{
-				// When nothing is checked and nothing is highlighted, this adds a null entry, so
-				// receivers of the request can get a list containing null.
+				// When nothing is checked and nothing is highlighted, the list stays empty.
 				SelectedRecords.Add(SelectedUserRecord);
 			}
 		}
