@@ -23,7 +23,7 @@ namespace NeocronSuite.Plugins.AccountManagement.Converters
                     case UserLogEnums.Ban:
                         return AccountStateColors.PermanentBan;
                     case UserLogEnums.TemporaryBan:
-                        return AccountStateColors.TemporarytBan;
+                        return AccountStateColors.TemporaryBan;
                     case UserLogEnums.Warn:
                         return AccountStateColors.Warning;
                     case UserLogEnums.CheatViolation:

@@ -11,7 +11,7 @@ namespace NeocronSuite.Plugins.AccountManagement.Helper
     public static class AccountStateColors
     {
         public static SolidColorBrush PermanentBan = new SolidColorBrush(Colors.Red);
-        public static SolidColorBrush TemporarytBan = new SolidColorBrush(Colors.OrangeRed);
+        public static SolidColorBrush TemporaryBan = new SolidColorBrush(Colors.OrangeRed);
         public static SolidColorBrush Warning = new SolidColorBrush(Colors.SandyBrown);
         public static SolidColorBrush CheatViolation = new SolidColorBrush(Colors.Red);
         public static SolidColorBrush Lift = new SolidColorBrush(Colors.Green);
@@ -29,7 +29,7 @@ namespace NeocronSuite.Plugins.AccountManagement.Helper
         public static void Init()
         {
             PermanentBan = new SolidColorBrush(Colors.Red);
-            TemporarytBan = new SolidColorBrush(Colors.OrangeRed);
+            TemporaryBan = new SolidColorBrush(Colors.OrangeRed);
             Warning = new SolidColorBrush(Colors.SandyBrown);
             CheatViolation = new SolidColorBrush(Colors.Red);
             Lift = new SolidColorBrush(Colors.Green);

@@ -15,7 +15,7 @@ namespace NeocronSuite.Plugins.AccountManagement.Helper
             var characterRecord = characterRecordViewModel ?? new CharacterRecordViewModel();
             characterRecord.Id = character.Id;
             // Online is converted to int, and any nonzero value counts as online.
-            characterRecord.IsOnline = MapOnlineToBooleran(System.Convert.ToInt32(character.Online));
+            characterRecord.IsOnline = MapOnlineToBoolean(System.Convert.ToInt32(character.Online));
             characterRecord.LastConnectTime = character.LastConnectTime;
             characterRecord.Name = character.Name;
             characterRecord.CharSysInfo = character.CharSysInfo;
@@ -28,7 +28,7 @@ namespace NeocronSuite.Plugins.AccountManagement.Helper
 
 
 
-        private static bool MapOnlineToBooleran(int online)
+        private static bool MapOnlineToBoolean(int online)
         {
             return online == 0 ? false : true;
         } 

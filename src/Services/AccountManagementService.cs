@@ -64,11 +64,11 @@ namespace NeocronSuite.Plugins.AccountManagement.Services
         /// The same null/empty split applies here: an empty list for a failed request, null when an
         /// exception is thrown.
         /// </summary>
-        public List<UserLog> GetUserLogs(SessionDetails currentSession, int accountId, bool ingoreConnectionLogs = true)
+        public List<UserLog> GetUserLogs(SessionDetails currentSession, int accountId, bool ignoreConnectionLogs = true)
         {
             try
             {
-                var result = AccountManagement.GetUserLogs(currentSession.Token, SearchAccountBy.Id, accountId.ToString(), ingoreConnectionLogs);
+                var result = AccountManagement.GetUserLogs(currentSession.Token, SearchAccountBy.Id, accountId.ToString(), ignoreConnectionLogs);
                 return !result.RequestSucceeded ? new List<UserLog>() : result.Logs.ToList();
             }
             catch (Exception e)

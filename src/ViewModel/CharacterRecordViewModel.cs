@@ -84,10 +84,10 @@ namespace NeocronSuite.Plugins.AccountManagement.ViewModel {
 		private CharacterManagementService CharacterManagement { get; set; }
 
 		private void Initialize() {
-			InitializePropertys();
+			InitializeProperties();
 		}
 
-		private void InitializePropertys() {
+		private void InitializeProperties() {
 			CharacterManagement = new CharacterManagementService();
 		}
 

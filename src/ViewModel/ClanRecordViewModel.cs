@@ -95,11 +95,11 @@ namespace NeocronSuite.Plugins.AccountManagement.ViewModel
 
 		private void Initialize()
 		{
-			InitializePropertys();
+			InitializeProperties();
 			InitializeCommands();
 		}
 
-		private void InitializePropertys()
+		private void InitializeProperties()
 		{
 			CharacterManagement = new CharacterManagementService();
 			Member = new ObservableCollection<CharacterRecordViewModel>();

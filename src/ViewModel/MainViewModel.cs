@@ -163,7 +163,7 @@ namespace NeocronSuite.Plugins.AccountManagement.ViewModel
 		/// Runs after InitializeServices and before InitializeSearchModes, which reads the service
 		/// to load the server list.
 		/// </summary>
-		private void InitializePropertys()
+		private void InitializeProperties()
 		{
 			UserRecords = new ObservableCollection<UserRecordViewModel>();
 			IsUnlocked = false;
@@ -177,7 +177,7 @@ namespace NeocronSuite.Plugins.AccountManagement.ViewModel
 		private void Initialize()
 		{
 			InitializeServices();
-			InitializePropertys();
+			InitializeProperties();
 			InitializeSearchModes();
 			InitializeCommands();
 			SelectedRecords = new ObservableCollection<UserRecordViewModel>();

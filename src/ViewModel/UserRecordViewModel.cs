@@ -329,7 +329,7 @@ namespace NeocronSuite.Plugins.AccountManagement.ViewModel
 
         private void Initialize()
         {
-            InitializePropertys();
+            InitializeProperties();
             InitializeCommands();
         }
 
@@ -337,7 +337,7 @@ namespace NeocronSuite.Plugins.AccountManagement.ViewModel
         /// The collections are created once here and later only cleared and refilled, so bindings
         /// to them stay valid.
         /// </summary>
-        private void InitializePropertys()
+        private void InitializeProperties()
         {
             SupportService = new SupportService();
             AccountManagement = new AccountManagementService();
@@ -870,7 +870,7 @@ namespace NeocronSuite.Plugins.AccountManagement.ViewModel
                 {
                     var banTimeRemain = BannedDate - DateTime.Now;
                     IndicatorText = $"Temporary banned until {BannedDate.ToString(CultureInfo.InvariantCulture)} ({banTimeRemain.Days} day(s) {banTimeRemain.Hours} hour(s)";
-                    IndicatorColor = AccountStateColors.TemporarytBan;
+                    IndicatorColor = AccountStateColors.TemporaryBan;
                 }
 
                 // With no logs loaded yet, for example right after GetUserlogs clears the lists,
@@ -888,7 +888,7 @@ namespace NeocronSuite.Plugins.AccountManagement.ViewModel
                 TotalBans = UserLogs.Count(x => x.Type == UserLogEnums.PermBanned);
                 TotalLifts = UserLogs.Count(x => x.Type == UserLogEnums.Lifted);
 
-                var accountSate = UserLogEnums.Comment;
+                var accountState = UserLogEnums.Comment;
                 var warnLvl = 0;
                 // Logs are replayed oldest first, so that a Lifted entry resets everything
                 // recorded before it. Example: Warned, Warned, Lifted, Warned gives warn level 1,
@@ -901,37 +901,37 @@ namespace NeocronSuite.Plugins.AccountManagement.ViewModel
                         // This comparison depends on the numeric order of UserLogEnums: Comment <
                         // Warned < TempBanned < PermBanned. Reordering that enum changes which
                         // state wins.
-                        if (accountSate < UserLogEnums.Warned)
-                            accountSate = UserLogEnums.Warned;
+                        if (accountState < UserLogEnums.Warned)
+                            accountState = UserLogEnums.Warned;
                     }
                     // A TempBanned entry only counts while BannedDate is still in the future, so
                     // an expired temporary ban leaves at most a Warned state. It also downgrades
                     // an earlier PermBanned, so the newest ban is the one shown.
                     if (log.Type == UserLogEnums.TempBanned && BannedDate > DateTime.Now)
                     {
-                        if (accountSate < UserLogEnums.TempBanned || accountSate == UserLogEnums.PermBanned)
-                            accountSate = UserLogEnums.TempBanned;
+                        if (accountState < UserLogEnums.TempBanned || accountState == UserLogEnums.PermBanned)
+                            accountState = UserLogEnums.TempBanned;
                     }
-                    if (log.Type == UserLogEnums.PermBanned && accountSate < UserLogEnums.PermBanned)
+                    if (log.Type == UserLogEnums.PermBanned && accountState < UserLogEnums.PermBanned)
                     {
-                        accountSate = UserLogEnums.PermBanned;
+                        accountState = UserLogEnums.PermBanned;
                     }
                     // A lift clears both the state and the warn counter. Only entries after the
                     // last lift affect the indicator.
                     if (log.Type == UserLogEnums.Lifted)
                     {
-                        accountSate = UserLogEnums.Comment;
+                        accountState = UserLogEnums.Comment;
                         warnLvl = 0;
                     }
                 }
-                switch (accountSate)
+                switch (accountState)
                 {
                     case UserLogEnums.PermBanned:
                         IndicatorText = "Permanently banned";
                         IndicatorColor = AccountStateColors.PermanentBan;
                         break;
                     case UserLogEnums.TempBanned:
-                        IndicatorColor = AccountStateColors.TemporarytBan;
+                        IndicatorColor = AccountStateColors.TemporaryBan;
                         var banTimeRemain = BannedDate - DateTime.Now;
                         IndicatorText = $"Temporary banned until {BannedDate.ToString(CultureInfo.InvariantCulture)} ({banTimeRemain.Days} day(s) {banTimeRemain.Hours} hour(s)";
                         break;
