@@ -29,9 +29,9 @@ namespace NeocronSuite.Plugins.AccountManagement.Services
             return SupportManagement.PermBanAccounts(currentsession.Token, accountIds, reason);
         }
 
-        public BasicResult BanAccount(SessionDetails currentsession, int accountids, string reason, DateTime bandate)
+        public BasicResult BanAccount(SessionDetails currentsession, int accountId, string reason, DateTime bandate)
         {
-            return BanAccounts(currentsession, new List<int>() { accountids }, reason, bandate);
+            return BanAccounts(currentsession, new List<int>() { accountId }, reason, bandate);
         }
 
         public BasicResult PermBanAccount(SessionDetails currentsession, int accountId, string reason)
@@ -53,13 +53,13 @@ namespace NeocronSuite.Plugins.AccountManagement.Services
         {
             try
             {
-                var res1 = SupportManagement.GetCheaterLogs(session.Token, SearchCheaterBy.Name, accountName, server).Cheaters??new List<ExtendedCheater>();
+                var cheaters = SupportManagement.GetCheaterLogs(session.Token, SearchCheaterBy.Name, accountName, server).Cheaters??new List<ExtendedCheater>();
 
                 //also query the master server
                 if (!string.Equals(server, "master", StringComparison.OrdinalIgnoreCase))
-                    res1.AddRange(SupportManagement.GetCheaterLogs(session.Token, SearchCheaterBy.Name, accountName, "master").Cheaters??new List<ExtendedCheater>());
+                    cheaters.AddRange(SupportManagement.GetCheaterLogs(session.Token, SearchCheaterBy.Name, accountName, "master").Cheaters??new List<ExtendedCheater>());
 
-                return res1;
+                return cheaters;
             }
             catch (Exception e)
             {

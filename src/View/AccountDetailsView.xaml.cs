@@ -94,14 +94,14 @@ namespace NeocronSuite.Plugins.AccountManagement.View
         /// </summary>
         private void Sort(string sortBy, ListSortDirection direction)
         {
-            if (this.FindName("userlogs") is ListView dataView)
+            if (this.FindName("userlogs") is ListView listView)
             {
-                var dataView1 = CollectionViewSource.GetDefaultView(dataView.ItemsSource);
+                var dataView = CollectionViewSource.GetDefaultView(listView.ItemsSource);
 
-                dataView1.SortDescriptions.Clear();
+                dataView.SortDescriptions.Clear();
                 SortDescription sd = new SortDescription(sortBy, direction);
-                dataView1.SortDescriptions.Add(sd);
-                dataView1.Refresh();
+                dataView.SortDescriptions.Add(sd);
+                dataView.Refresh();
             }
         }
 

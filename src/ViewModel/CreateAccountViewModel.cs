@@ -120,13 +120,13 @@ namespace NeocronSuite.Plugins.AccountManagement.ViewModel {
 
 				// Needs a current session token; a missing session ends up in the catch below
 				// instead of crashing the command.
-				var cr = NeocronBackend.AccountManagement.CreateAccount(Session.CurrentSession.Token, request);
-				if (cr.RequestSucceeded) {
+				var result = NeocronBackend.AccountManagement.CreateAccount(Session.CurrentSession.Token, request);
+				if (result.RequestSucceeded) {
 					Message = string.Format("Account '{0}' successfully created!", DesiredUserName);
 				} else {
 					// A backend refusal is reported through Message together with the backend's
 					// own exception text.
-					Message = string.Format("Creation of account '{0}' failed: {1}", DesiredUserName, cr.ExceptionMessage);
+					Message = string.Format("Creation of account '{0}' failed: {1}", DesiredUserName, result.ExceptionMessage);
 				}
 			} catch (Exception ex) {
 				// Unexpected exceptions are shown in full, stack trace included, in the same

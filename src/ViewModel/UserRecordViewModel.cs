@@ -702,9 +702,9 @@ namespace NeocronSuite.Plugins.AccountManagement.ViewModel
                 var sortedcheats = sortlogs.OrderByDescending(log => log.Time).ToList();
                 ExecuteInUiThread(() =>
                 {
-                    foreach (var logs in sortedcheats)
+                    foreach (var cheat in sortedcheats)
                     {
-                        CheatLogs.Add(logs);
+                        CheatLogs.Add(cheat);
                     }
                     UpdateIndicator();
                 });
