@@ -30,7 +30,7 @@ namespace NeocronSuite.Plugins.AccountManagement.Helper
 
         private static bool MapOnlineToBoolean(int online)
         {
-            return online == 0 ? false : true;
+            return online != 0;
         } 
     }
 }

@@ -99,8 +99,7 @@ namespace NeocronSuite.Plugins.AccountManagement.View
                 var dataView = CollectionViewSource.GetDefaultView(listView.ItemsSource);
 
                 dataView.SortDescriptions.Clear();
-                SortDescription sd = new SortDescription(sortBy, direction);
-                dataView.SortDescriptions.Add(sd);
+                dataView.SortDescriptions.Add(new SortDescription(sortBy, direction));
                 dataView.Refresh();
             }
         }

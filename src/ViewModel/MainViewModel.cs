@@ -482,7 +482,7 @@ namespace NeocronSuite.Plugins.AccountManagement.ViewModel
 				Server = Servers.FirstOrDefault();
 			}
 
-			if ((loginHasChangedEventArgs.Session).RequestSucceeded && loginHasChangedEventArgs.Session.IsGameMaster)
+			if (loginHasChangedEventArgs.Session.RequestSucceeded && loginHasChangedEventArgs.Session.IsGameMaster)
 			{
 				IsUnlocked = true;
 			}
@@ -497,7 +497,7 @@ namespace NeocronSuite.Plugins.AccountManagement.ViewModel
 		/// </summary>
 		protected override void HasVerifiedSession(SessionVerifiationEventArgs sessionVerifiationEvent)
 		{
-			if ((sessionVerifiationEvent.Session).RequestSucceeded && sessionVerifiationEvent.Session.IsGameMaster)
+			if (sessionVerifiationEvent.Session.RequestSucceeded && sessionVerifiationEvent.Session.IsGameMaster)
 			{
 				IsUnlocked = true;
 			}

@@ -676,7 +676,7 @@ namespace NeocronSuite.Plugins.AccountManagement.ViewModel
                         // separately. They are never in UserLogs, so they never count toward warns
                         // or bans.
                         if (log.Type == UserLogEnums.Connection)
-                            ConnectionLogs.Add((UserLog)log.CopyPropertiesTo<ConnectionLogViewModel>());
+                            ConnectionLogs.Add(log.CopyPropertiesTo<ConnectionLogViewModel>());
                         else
                             UserLogs.Add(log);
                     }
@@ -697,9 +697,7 @@ namespace NeocronSuite.Plugins.AccountManagement.ViewModel
                 var cheats = SupportService.GetCheatLogs(Session.CurrentSession, AccountName, Server);
                 if (cheats == null)
                     return;
-                var sortlogs = cheats.ToList();
-
-                var sortedcheats = sortlogs.OrderByDescending(log => log.Time).ToList();
+                var sortedcheats = cheats.OrderByDescending(log => log.Time).ToList();
                 ExecuteInUiThread(() =>
                 {
                     foreach (var cheat in sortedcheats)
